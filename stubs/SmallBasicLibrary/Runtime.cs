@@ -66,7 +66,7 @@ namespace Microsoft.SmallBasic.Library
 		public static void Write(Primitive data)
 		{
 			visible = true;
-			Console.Write(data);
+			Console.Write(data.ToString());
 		}
 
 		public static Primitive Read()

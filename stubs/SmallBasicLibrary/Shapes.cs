@@ -79,9 +79,9 @@ namespace Microsoft.SmallBasic.Library
 
 			private double Done => Duration <= 0 ? 1 : System.Math.Min(1, (Environment.TickCount - Start) / Duration);
 
-			public double Left => FromLeft + (ToLeft - FromLeft) * Done;
+			public double Left => ToLeft - (ToLeft - FromLeft) * (1 - Done);
 
-			public double Top => FromTop + (ToTop - FromTop) * Done;
+			public double Top => ToTop - (ToTop - FromTop) * (1 - Done);
 		}
 	}
 }
