@@ -134,6 +134,8 @@ internal sealed class _SmallBasicProgram
 		path = Program.Directory;
 		nivo = 1;
 		bool restart;
+		Timer.Tick += new SmallBasicCallback(back);
+		Timer.Interval = 1000;
 		while (true)
 		{
 			GraphicsWindow.Title = "ЖЕСТОКИЯТ КОСМОС " + " Ниво " + nivo;
@@ -152,11 +154,6 @@ internal sealed class _SmallBasicProgram
 			box1 = Shapes.AddImage(dock);
 			Shapes.Move(box1, 1250, 600);
 			Shapes.Move(box, 100, 200);
-			// This handler is added again on every pass of the level loop, so after a crash or a
-			// new level back() runs once per subscription each second. Each run takes a second off
-			// cd, so the countdown speeds up.
-			Timer.Tick += new SmallBasicCallback(back);
-			Timer.Interval = 1000;
 			asteroid_vertical = path + "\\vertical.png";
 			asteroid_horizontal = path + "\\horizontal.png";
 			cd = 0;

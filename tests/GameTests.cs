@@ -66,6 +66,19 @@ public class GameTests
 	}
 
 	[Fact]
+	public void CountdownAfterCrashGoesDownOneASecond()
+	{
+		Crashes(() => Ship(630, 610));
+		Play();
+		Ship(1020, 610);
+		Eventually("True", () => Window.Text.StartsWith("ОТВОРЕНИ").ToString());
+		Ship(100, 650);
+		int before = Number("cd");
+		Thread.Sleep(2000);
+		Assert.InRange(before - Number("cd"), 1, 3);
+	}
+
+	[Fact]
 	public void DockingAsksForNextLevel()
 	{
 		Play();
