@@ -58,8 +58,10 @@ public class GameTests
 	public void GalaxyOpensPassagesUntilCountdownRunsOut()
 	{
 		Play();
+		string before = Window.Text;
 		Ship(1020, 610);
-		Eventually($"ОТВОРЕНИ ПОТОЦИ още: {19 - 5 * Number("nivo")} СЕКУНДИ! ПО- БЪРЗО!!!", () => Window.Text);
+		SpinWait.SpinUntil(() => Window.Text != before, 5000);
+		Assert.Equal($"ОТВОРЕНИ ПОТОЦИ още: {19 - 5 * Number("nivo")} СЕКУНДИ! ПО- БЪРЗО!!!", Window.Text);
 		Ship(100, 650);
 		Eventually("380,150 220,1 550,150 650,150 1200,1 1200,500", Passages);
 		Eventually("380,200 400,70 550,150 650,80 1200,150 1100,500", Passages);
@@ -71,7 +73,7 @@ public class GameTests
 		Crashes(() => Ship(630, 610));
 		Play();
 		Ship(1020, 610);
-		Eventually("True", () => Window.Text.StartsWith("ОТВОРЕНИ").ToString());
+		SpinWait.SpinUntil(() => Window.Text.StartsWith("ОТВОРЕНИ"), 5000);
 		Ship(100, 650);
 		int before = Number("cd");
 		Thread.Sleep(2000);
@@ -124,10 +126,7 @@ public class GameTests
 
 	private static void Eventually(string expected, Func<string> actual)
 	{
-		for (int waited = 0; waited < 30000 && actual() != expected; waited += 20)
-		{
-			Thread.Sleep(20);
-		}
+		SpinWait.SpinUntil(() => actual() == expected, 30000);
 		Assert.Equal(expected, actual());
 	}
 
