@@ -35,15 +35,15 @@ namespace Microsoft.SmallBasic.Library
 
 		public static Primitive Width { get => width; set { width = (int)value.Number; Update(); } }
 
-		public static Primitive Height { get => height; set { height = (int)value.Number; Update(); } }
+		public static Primitive Height { set { height = (int)value.Number; Update(); } }
 
-		public static Primitive Left { get => left; set { left = (int)value.Number; Update(); } }
+		public static Primitive Left { set { left = (int)value.Number; Update(); } }
 
-		public static Primitive Top { get => top; set { top = (int)value.Number; Update(); } }
+		public static Primitive Top { set { top = (int)value.Number; Update(); } }
 
-		public static Primitive Title { get => title; set { title = value.ToString(); Update(); } }
+		public static Primitive Title { set { title = value.ToString(); Update(); } }
 
-		public static Primitive CanResize { get => canResize.ToString(); set { canResize = value; Update(); } }
+		public static Primitive CanResize { set { canResize = value; Update(); } }
 
 		public static void Clear()
 		{

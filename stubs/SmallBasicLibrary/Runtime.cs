@@ -16,7 +16,6 @@ namespace Microsoft.SmallBasic.Library
 
 		public static Primitive Interval
 		{
-			get => interval;
 			set
 			{
 				interval = (int)value.Number;
