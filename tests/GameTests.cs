@@ -16,10 +16,8 @@ public class GameTests
 	static GameTests()
 	{
 		new Thread(_SmallBasicProgram._Main) { IsBackground = true }.Start();
-		while (Application.OpenForms.Count == 0)
-		{
-			Thread.Sleep(20);
-		}
+		// Windows Forms starts up on the game's own UI thread: the test touches no form before the level is laid out.
+		SpinWait.SpinUntil(() => Field("box1") != "", 30000);
 		string intro = Text(Message("ЖЕСТОКИЯТ КОСМОС")).Split(',')[0];
 		atStart = $"{Window.ClientSize.Width}x{Window.ClientSize.Height} {Window.Text} ship {Place("box")} galaxy {Place("portal")} dock {Place("box1")} {intro}";
 	}
