@@ -124,7 +124,10 @@ public class GameTests
 
 	private static void Eventually(string expected, Func<string> actual)
 	{
-		SpinWait.SpinUntil(() => actual() == expected, 30000);
+		for (int waited = 0; waited < 30000 && actual() != expected; waited += 20)
+		{
+			Thread.Sleep(20);
+		}
 		Assert.Equal(expected, actual());
 	}
 
