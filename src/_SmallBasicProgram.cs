@@ -122,6 +122,8 @@ internal sealed class _SmallBasicProgram
 	
 	private static Primitive y;
 	
+	private static readonly object cd_lock = new object();
+	
 	internal static void _Main()
 	{
 		Microsoft.SmallBasic.Library.Internal.SmallBasicApplication.BeginProgram();
@@ -156,7 +158,10 @@ internal sealed class _SmallBasicProgram
 			Shapes.Move(box, 100, 200);
 			asteroid_vertical = path + "\\vertical.png";
 			asteroid_horizontal = path + "\\horizontal.png";
-			cd = 0;
+			lock (cd_lock)
+			{
+				cd = 0;
+			}
 			z = 1;
 			while (((Primitive)z <= 10))
 			{
@@ -293,20 +298,23 @@ internal sealed class _SmallBasicProgram
 					Sound.PlayAndWait(path + "\\gate.mp3");
 					// Only levels 1 to 3 set a countdown and open the passages. From level 4 on,
 					// touching the galaxy only plays the sound.
-					if ((Primitive)nivo == 1)
+					lock (cd_lock)
 					{
-						cd = 15;
-						moving();
-					}
-					else if ((Primitive)nivo == 2)
-					{
-						cd = 10;
-						moving();
-					}
-					else if ((Primitive)nivo == 3)
-					{
-						cd = 5;
-						moving();
+						if ((Primitive)nivo == 1)
+						{
+							cd = 15;
+							moving();
+						}
+						else if ((Primitive)nivo == 2)
+						{
+							cd = 10;
+							moving();
+						}
+						else if ((Primitive)nivo == 3)
+						{
+							cd = 5;
+							moving();
+						}
 					}
 				}
 				a1_l = Shapes.GetLeft(asteroid_1);
@@ -424,36 +432,40 @@ internal sealed class _SmallBasicProgram
 	/// <summary>
 	/// Timer tick: counts cd down once per second while at least 1. At cd&lt;=0 it keeps
 	/// reanimating every wall to its closed layout each tick. Pause and Resume bracket the work so
-	/// a tick does not start while one is in progress.
+	/// a tick does not start while one is in progress. cd_lock keeps the game loop from setting cd
+	/// while a tick reads and changes it.
 	/// </summary>
 	internal static void back()
 	{
 		Timer.Pause();
-		if ((Primitive)cd >= 1)
+		lock (cd_lock)
 		{
-			cd = cd - 1;
-			Sound.PlayClick();
-			GraphicsWindow.Title = "ОТВОРЕНИ ПОТОЦИ още: " + cd + " СЕКУНДИ! ПО- БЪРЗО!!!";
-		}
-		else
-		{
-			Shapes.Animate(Primitive.GetArrayValue(wallz, 1), 290, 70, 600);
-			Shapes.Animate(Primitive.GetArrayValue(wallz, 2), 380, 200, 600);
-			Shapes.Animate(Primitive.GetArrayValue(wallz, 3), 470, 1, 600);
-			Shapes.Animate(Primitive.GetArrayValue(wallz, 4), 650, 80, 600);
-			Shapes.Animate(Primitive.GetArrayValue(wallz, 5), 550, 150, 600);
-			Shapes.Animate(Primitive.GetArrayValue(wallz, 6), 750, 250, 600);
-			Shapes.Animate(Primitive.GetArrayValue(wallz, 7), 1100, 150, 600);
-			Shapes.Animate(Primitive.GetArrayValue(wallz, 8), 1000, 250, 600);
-			Shapes.Animate(Primitive.GetArrayValue(wallz, 9), 1200, 1, 600);
-			Shapes.Animate(Primitive.GetArrayValue(wallz, 10), 1200, 150, 600);
-			Shapes.Animate(Primitive.GetArrayValue(wallzz, 1), 400, 70, 600);
-			Shapes.Animate(Primitive.GetArrayValue(wallzz, 2), 400, 700, 600);
-			Shapes.Animate(Primitive.GetArrayValue(wallzz, 3), 650, 150, 600);
-			Shapes.Animate(Primitive.GetArrayValue(wallzz, 4), 750, 250, 600);
-			Shapes.Animate(Primitive.GetArrayValue(wallzz, 5), 850, 150, 600);
-			Shapes.Animate(Primitive.GetArrayValue(wallzz, 6), 1000, 700, 600);
-			Shapes.Animate(Primitive.GetArrayValue(wallzz, 7), 1100, 500, 600);
+			if ((Primitive)cd >= 1)
+			{
+				cd = cd - 1;
+				Sound.PlayClick();
+				GraphicsWindow.Title = "ОТВОРЕНИ ПОТОЦИ още: " + cd + " СЕКУНДИ! ПО- БЪРЗО!!!";
+			}
+			else
+			{
+				Shapes.Animate(Primitive.GetArrayValue(wallz, 1), 290, 70, 600);
+				Shapes.Animate(Primitive.GetArrayValue(wallz, 2), 380, 200, 600);
+				Shapes.Animate(Primitive.GetArrayValue(wallz, 3), 470, 1, 600);
+				Shapes.Animate(Primitive.GetArrayValue(wallz, 4), 650, 80, 600);
+				Shapes.Animate(Primitive.GetArrayValue(wallz, 5), 550, 150, 600);
+				Shapes.Animate(Primitive.GetArrayValue(wallz, 6), 750, 250, 600);
+				Shapes.Animate(Primitive.GetArrayValue(wallz, 7), 1100, 150, 600);
+				Shapes.Animate(Primitive.GetArrayValue(wallz, 8), 1000, 250, 600);
+				Shapes.Animate(Primitive.GetArrayValue(wallz, 9), 1200, 1, 600);
+				Shapes.Animate(Primitive.GetArrayValue(wallz, 10), 1200, 150, 600);
+				Shapes.Animate(Primitive.GetArrayValue(wallzz, 1), 400, 70, 600);
+				Shapes.Animate(Primitive.GetArrayValue(wallzz, 2), 400, 700, 600);
+				Shapes.Animate(Primitive.GetArrayValue(wallzz, 3), 650, 150, 600);
+				Shapes.Animate(Primitive.GetArrayValue(wallzz, 4), 750, 250, 600);
+				Shapes.Animate(Primitive.GetArrayValue(wallzz, 5), 850, 150, 600);
+				Shapes.Animate(Primitive.GetArrayValue(wallzz, 6), 1000, 700, 600);
+				Shapes.Animate(Primitive.GetArrayValue(wallzz, 7), 1100, 500, 600);
+			}
 		}
 		Timer.Resume();
 	}
