@@ -163,7 +163,7 @@ internal sealed class _SmallBasicProgram
 				cd = 0;
 			}
 			z = 1;
-			while (((Primitive)z <= 10))
+			while (z <= 10)
 			{
 				a = 5;
 				b = 550;
@@ -191,7 +191,7 @@ internal sealed class _SmallBasicProgram
 				z = z + 1;
 			}
 			m = 1;
-			while (((Primitive)m <= 7))
+			while (m <= 7)
 			{
 				c = 250;
 				GraphicsWindow.PenColor = "Blue";
@@ -229,20 +229,20 @@ internal sealed class _SmallBasicProgram
 			b1_d = b1_t + size * 2;
 			mousemove = "False";
 			restart = false;
-			while ((Primitive)"True")
+			while (true)
 			{
 				Shapes.Move(asteroid_1, a_1x, a_1y);
 				Shapes.Move(asteroid_2, a_2x, a_2y);
 				// GraphicsWindow.Width - 1386 is -20, so a meteor respawns at x=1386 only once it
 				// has drifted past x=-20. Meteor 2 moves up to 30 px per frame, against 15 for
 				// meteor 1.
-				if ((Primitive)a_1x < GraphicsWindow.Width - 1386)
+				if (a_1x < GraphicsWindow.Width - 1386)
 				{
 					a_1x = 1386;
 					a_1y = Math.GetRandomNumber(600);
 				}
 				a_1x = a_1x - Math.GetRandomNumber(15);
-				if ((Primitive)a_2x < GraphicsWindow.Width - 1386)
+				if (a_2x < GraphicsWindow.Width - 1386)
 				{
 					a_2x = 1386;
 					a_2y = Math.GetRandomNumber(600);
@@ -260,7 +260,7 @@ internal sealed class _SmallBasicProgram
 				// Hitbox overlap test: the ship box (inset 6 left, 10 top, 40x20) against the
 				// 100x100 docking area built from size*2. Edges that only touch count as a hit
 				// because both comparisons are inclusive.
-				if (((Primitive)b_r >= b1_l & (Primitive)b_l <= b1_r) & (Primitive)b_d >= b1_t & (Primitive)b_t <= b1_d)
+				if (b_r >= b1_l & b_l <= b1_r & b_d >= b1_t & b_t <= b1_d)
 				{
 					Sound.Play(path + "\\landing.mp3");
 					GraphicsWindow.Clear();
@@ -279,18 +279,18 @@ internal sealed class _SmallBasicProgram
 					// The answer is compared to "n" and "y" as typed. Any other input leaves the
 					// loop running on the docked ship, so the landing branch fires again on the
 					// next frame.
-					if ((Primitive)otgovor == "n")
+					if (otgovor == "n")
 					{
 						Program.End();
 						TextWindow.Hide();
 					}
-					else if ((Primitive)otgovor == "y")
+					else if (otgovor == "y")
 					{
 						restart = true;
 						break;
 					}
 				}
-				if (((Primitive)b_r >= portal_l & (Primitive)b_l <= portal_r) & (Primitive)b_d >= portal_t & (Primitive)b_t <= portal_d)
+				if (b_r >= portal_l & b_l <= portal_r & b_d >= portal_t & b_t <= portal_d)
 				{
 					// PlayAndWait blocks the game loop, and the meteors freeze, until the gate
 					// sound ends. The ship usually still overlaps the galaxy afterwards, so cd is
@@ -300,17 +300,17 @@ internal sealed class _SmallBasicProgram
 					// touching the galaxy only plays the sound.
 					lock (cd_lock)
 					{
-						if ((Primitive)nivo == 1)
+						if (nivo == 1)
 						{
 							cd = 15;
 							moving();
 						}
-						else if ((Primitive)nivo == 2)
+						else if (nivo == 2)
 						{
 							cd = 10;
 							moving();
 						}
-						else if ((Primitive)nivo == 3)
+						else if (nivo == 3)
 						{
 							cd = 5;
 							moving();
@@ -325,7 +325,7 @@ internal sealed class _SmallBasicProgram
 				a2_t = Shapes.GetTop(asteroid_2);
 				a2_r = a2_l + 15;
 				a2_d = a2_t + 15;
-				if (((Primitive)b_r >= a1_l & (Primitive)b_l <= a1_r) & (Primitive)b_d >= a1_t & (Primitive)b_t <= a1_d)
+				if (b_r >= a1_l & b_l <= a1_r & b_d >= a1_t & b_t <= a1_d)
 				{
 					explosion();
 					// Any crash sets restart so the outer loop rebuilds the level at the same
@@ -333,20 +333,20 @@ internal sealed class _SmallBasicProgram
 					restart = true;
 					break;
 				}
-				if (((Primitive)b_r >= a2_l & (Primitive)b_l <= a2_r) & (Primitive)b_d >= a2_t & (Primitive)b_t <= a2_d)
+				if (b_r >= a2_l & b_l <= a2_r & b_d >= a2_t & b_t <= a2_d)
 				{
 					explosion();
 					restart = true;
 					break;
 				}
 				z = 1;
-				while (((Primitive)z <= 10))
+				while (z <= 10)
 				{
 					wz_l = Shapes.GetLeft(Primitive.GetArrayValue(wallz, z));
 					wz_t = Shapes.GetTop(Primitive.GetArrayValue(wallz, z));
 					wz_r = wz_l + a;
 					wz_d = wz_t + b;
-					if (((Primitive)b_r >= wz_l & (Primitive)b_l <= wz_r) & (Primitive)b_d >= wz_t & (Primitive)b_t <= wz_d)
+					if (b_r >= wz_l & b_l <= wz_r & b_d >= wz_t & b_t <= wz_d)
 					{
 						explosion();
 						restart = true;
@@ -361,13 +361,13 @@ internal sealed class _SmallBasicProgram
 					break;
 				}
 				m = 1;
-				while (((Primitive)m <= 7))
+				while (m <= 7)
 				{
 					wzz_l = Shapes.GetLeft(Primitive.GetArrayValue(wallzz, m));
 					wzz_t = Shapes.GetTop(Primitive.GetArrayValue(wallzz, m));
 					wzz_r = wzz_l + c;
 					wzz_d = wzz_t + a;
-					if (((Primitive)b_r >= wzz_l & (Primitive)b_l <= wzz_r) & (Primitive)b_d >= wzz_t & (Primitive)b_t <= wzz_d)
+					if (b_r >= wzz_l & b_l <= wzz_r & b_d >= wzz_t & b_t <= wzz_d)
 					{
 						explosion();
 						restart = true;
@@ -398,7 +398,7 @@ internal sealed class _SmallBasicProgram
 	internal static void onmousemove()
 	{
 		mousemove = "True";
-		if ((Primitive)mousemove)
+		if (mousemove)
 		{
 			x = GraphicsWindow.MouseX;
 			y = GraphicsWindow.MouseY;
@@ -406,7 +406,7 @@ internal sealed class _SmallBasicProgram
 			b_t = Shapes.GetTop(box);
 			b_r = b_l + 50;
 			b_d = b_t + 50;
-			if (((Primitive)x >= b_l & (Primitive)x <= b_r) & (Primitive)y >= b_t & (Primitive)y <= b_d)
+			if (x >= b_l & x <= b_r & y >= b_t & y <= b_d)
 			{
 				Shapes.Move(box, x - 50 / 2, y - 50 / 2);
 				mousemove = "False";
@@ -440,7 +440,7 @@ internal sealed class _SmallBasicProgram
 		Timer.Pause();
 		lock (cd_lock)
 		{
-			if ((Primitive)cd >= 1)
+			if (cd >= 1)
 			{
 				cd = cd - 1;
 				Sound.PlayClick();
