@@ -36,9 +36,9 @@ internal sealed class _SmallBasicProgram
 	
 	private static Primitive z;
 	
-	private static Primitive a;
+	private static Primitive wall_thickness;
 	
-	private static Primitive b;
+	private static Primitive vertical_length;
 	
 	private static Primitive wallz;
 	
@@ -52,7 +52,7 @@ internal sealed class _SmallBasicProgram
 	
 	private static Primitive m;
 	
-	private static Primitive c;
+	private static Primitive horizontal_length;
 	
 	private static Primitive wallzz;
 	
@@ -165,8 +165,8 @@ internal sealed class _SmallBasicProgram
 			z = 1;
 			while (z <= 10)
 			{
-				a = 5;
-				b = 550;
+				wall_thickness = 5;
+				vertical_length = 550;
 				GraphicsWindow.PenColor = "Blue";
 				// Each pass adds one vertical wall image and then moves all ten array slots. Slots
 				// not yet filled are moved as empty keys, and only the last pass places all ten.
@@ -184,16 +184,15 @@ internal sealed class _SmallBasicProgram
 				Shapes.Move(Primitive.GetArrayValue(wallz, 10), 1366, 1);
 				wz_l = Shapes.GetLeft(Primitive.GetArrayValue(wallz, z));
 				wz_t = Shapes.GetTop(Primitive.GetArrayValue(wallz, z));
-				// Wall hitbox: a is the width (5) and b the height (550), added to the wall's
-				// current top-left corner.
-				wz_r = wz_l + a;
-				wz_d = wz_t + b;
+				// Wall hitbox: the wall's thickness and length, added to its current top-left corner.
+				wz_r = wz_l + wall_thickness;
+				wz_d = wz_t + vertical_length;
 				z = z + 1;
 			}
 			m = 1;
 			while (m <= 7)
 			{
-				c = 250;
+				horizontal_length = 250;
 				GraphicsWindow.PenColor = "Blue";
 				wallzz = Primitive.SetArrayValue(Shapes.AddImage(asteroid_horizontal), wallzz, m);
 				Shapes.Move(Primitive.GetArrayValue(wallzz, 1), 1366, 1);
@@ -207,8 +206,8 @@ internal sealed class _SmallBasicProgram
 				wzz_t = Shapes.GetTop(Primitive.GetArrayValue(wallzz, m));
 				// These bounds use wz_l and wz_t from the vertical loop, not this wall. They are
 				// recomputed correctly from wzz_l and wzz_t in the game loop before any test.
-				wzz_r = wz_l + c;
-				wzz_d = wz_t + a;
+				wzz_r = wz_l + horizontal_length;
+				wzz_d = wz_t + wall_thickness;
 				m = m + 1;
 			}
 			portal_t = Shapes.GetTop(portal);
@@ -344,8 +343,8 @@ internal sealed class _SmallBasicProgram
 				{
 					wz_l = Shapes.GetLeft(Primitive.GetArrayValue(wallz, z));
 					wz_t = Shapes.GetTop(Primitive.GetArrayValue(wallz, z));
-					wz_r = wz_l + a;
-					wz_d = wz_t + b;
+					wz_r = wz_l + wall_thickness;
+					wz_d = wz_t + vertical_length;
 					if (b_r >= wz_l & b_l <= wz_r & b_d >= wz_t & b_t <= wz_d)
 					{
 						explosion();
@@ -365,8 +364,8 @@ internal sealed class _SmallBasicProgram
 				{
 					wzz_l = Shapes.GetLeft(Primitive.GetArrayValue(wallzz, m));
 					wzz_t = Shapes.GetTop(Primitive.GetArrayValue(wallzz, m));
-					wzz_r = wzz_l + c;
-					wzz_d = wzz_t + a;
+					wzz_r = wzz_l + horizontal_length;
+					wzz_d = wzz_t + wall_thickness;
 					if (b_r >= wzz_l & b_l <= wzz_r & b_d >= wzz_t & b_t <= wzz_d)
 					{
 						explosion();
