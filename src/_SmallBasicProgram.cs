@@ -275,7 +275,7 @@ internal sealed class _SmallBasicProgram
 					cd = cd - 3;
 					TextWindow.Write("Желаете ли още една игра на следващото ниво? Y/N ");
 					otgovor = TextWindow.Read();
-					// The answer is compared to "n" and "y" as typed. Any other input leaves the
+					// The answer is compared to "n" and "y", case ignored. Any other input leaves the
 					// loop running on the docked ship, so the landing branch fires again on the
 					// next frame.
 					if (otgovor == "n")
