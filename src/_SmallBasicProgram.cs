@@ -403,11 +403,11 @@ internal sealed class _SmallBasicProgram
 			y = GraphicsWindow.MouseY;
 			b_l = Shapes.GetLeft(box);
 			b_t = Shapes.GetTop(box);
-			b_r = b_l + size;
-			b_d = b_t + size;
+			b_r = b_l + 50;
+			b_d = b_t + 50;
 			if (x >= b_l & x <= b_r & y >= b_t & y <= b_d)
 			{
-				Shapes.Move(box, x - size / 2, y - size / 2);
+				Shapes.Move(box, x - 50 / 2, y - 50 / 2);
 				mousemove = "False";
 			}
 		}

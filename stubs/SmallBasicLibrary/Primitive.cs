@@ -43,8 +43,6 @@ namespace Microsoft.SmallBasic.Library
 
 		public static Primitive operator *(Primitive left, Primitive right) => left.Number * right.Number;
 
-		public static Primitive operator /(Primitive left, Primitive right) => left.Number / right.Number;
-
 		public static bool operator <(Primitive left, Primitive right) => left.Number < right.Number;
 
 		public static bool operator >(Primitive left, Primitive right) => left.Number > right.Number;
