@@ -184,7 +184,8 @@ internal sealed class _SmallBasicProgram
 				Shapes.Move(Primitive.GetArrayValue(wallz, 10), 1366, 1);
 				wz_l = Shapes.GetLeft(Primitive.GetArrayValue(wallz, z));
 				wz_t = Shapes.GetTop(Primitive.GetArrayValue(wallz, z));
-				// Wall hitbox: the wall's thickness and length, added to its current top-left corner.
+				// Wall hitbox: the wall's thickness and its length, added to the wall's
+				// current top-left corner.
 				wz_r = wz_l + wall_thickness;
 				wz_d = wz_t + vertical_length;
 				z = z + 1;
